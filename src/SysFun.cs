@@ -141,7 +141,8 @@ namespace rapidsign2
         /// <summary>
         /// Finds the document's total and GST with the tokens of SysConfig.xml (TotalToken, GstToken;
         /// TOTAL and GST by default): the amount is the last word of the first line that holds the
-        /// token. ERR_DATA when there is no total, ERR_WRONGAMOUNT when an amount is not a number.
+        /// token as a word of its own, so SUBTOTAL is not TOTAL. ERR_DATA when there is no total,
+        /// ERR_WRONGAMOUNT when an amount is not a number.
         /// </summary>
         public static ErrorInfo CheckEText(string sABCDirectory, ref string note, ref ETextStruct eText)
         {
@@ -151,15 +152,16 @@ namespace rapidsign2
             rule.myGstToken = ini.GetValue("SysConfig", "GstToken", "GST");
             foreach (string line in note.Split('\n'))
             {
-                if (!rule.HasTotal && line.Contains(rule.myTotalToken))
+                List<string> words = new List<string>(line.Split(new char[] { ' ', '\t', '\r', ':' }, StringSplitOptions.RemoveEmptyEntries));
+                if (!rule.HasTotal && words.Contains(rule.myTotalToken))
                 {
                     rule.HasTotal = true;
-                    if (!TryAmount(line, out rule.myTotal)) return ErrorInfo.ERR_WRONGAMOUNT;
+                    if (!TryAmount(words, out rule.myTotal)) return ErrorInfo.ERR_WRONGAMOUNT;
                 }
-                if (!rule.HasGST && line.Contains(rule.myGstToken))
+                if (!rule.HasGST && words.Contains(rule.myGstToken))
                 {
                     rule.HasGST = true;
-                    if (!TryAmount(line, out rule.myGst)) return ErrorInfo.ERR_WRONGAMOUNT;
+                    if (!TryAmount(words, out rule.myGst)) return ErrorInfo.ERR_WRONGAMOUNT;
                 }
             }
             eText.Total = rule.myTotal;
@@ -167,10 +169,9 @@ namespace rapidsign2
             return rule.HasTotal ? ErrorInfo.ERR_SUCCESS : ErrorInfo.ERR_DATA;
         }
 
-        private static bool TryAmount(string line, out decimal amount)
+        private static bool TryAmount(List<string> words, out decimal amount)
         {
-            string[] words = line.Split(new char[] { ' ', '\t', '\r', ':' }, StringSplitOptions.RemoveEmptyEntries);
-            return decimal.TryParse(words[words.Length - 1], NumberStyles.Number, CultureInfo.InvariantCulture, out amount);
+            return decimal.TryParse(words[words.Count - 1], NumberStyles.Number, CultureInfo.InvariantCulture, out amount);
         }
 
         /// <summary>

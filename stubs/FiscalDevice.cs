@@ -32,23 +32,30 @@ namespace Stubs
         private int m_blocks;
         private string[] m_header = Enumerable.Repeat("", 12).ToArray();
         private int m_headerWritten;
+        private readonly Thread m_thread;
+        private volatile bool m_stopped;
 
         public FiscalDevice(string serial)
         {
             m_serial = serial;
-            Thread thread = new Thread(Serve);
-            thread.IsBackground = true;
-            thread.Start();
+            // A receive blocked on a closed socket would still take datagrams, so the loop polls
+            // and Dispose waits for it to end before the socket is closed.
+            m_socket.Client.ReceiveTimeout = 100;
+            m_thread = new Thread(Serve);
+            m_thread.IsBackground = true;
+            m_thread.Start();
         }
 
         public void Dispose()
         {
+            m_stopped = true;
+            m_thread.Join();
             m_socket.Close();
         }
 
         private void Serve()
         {
-            while (true)
+            while (!m_stopped)
             {
                 IPEndPoint client = null;
                 byte[] request;
@@ -56,9 +63,9 @@ namespace Stubs
                 {
                     request = m_socket.Receive(ref client);
                 }
-                catch (Exception)
+                catch (SocketException)
                 {
-                    return; // closed by Dispose
+                    continue;
                 }
                 byte[] answer = Answer(request);
                 m_socket.Send(answer, answer.Length, client);
