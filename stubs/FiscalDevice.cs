@@ -32,30 +32,23 @@ namespace Stubs
         private int m_blocks;
         private string[] m_header = Enumerable.Repeat("", 12).ToArray();
         private int m_headerWritten;
-        private readonly Thread m_thread;
-        private volatile bool m_stopped;
 
         public FiscalDevice(string serial)
         {
             m_serial = serial;
-            // A receive blocked on a closed socket would still take datagrams, so the loop polls
-            // and Dispose waits for it to end before the socket is closed.
-            m_socket.Client.ReceiveTimeout = 100;
-            m_thread = new Thread(Serve);
-            m_thread.IsBackground = true;
-            m_thread.Start();
+            Thread thread = new Thread(Serve);
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         public void Dispose()
         {
-            m_stopped = true;
-            m_thread.Join();
             m_socket.Close();
         }
 
         private void Serve()
         {
-            while (!m_stopped)
+            while (true)
             {
                 IPEndPoint client = null;
                 byte[] request;
@@ -63,9 +56,9 @@ namespace Stubs
                 {
                     request = m_socket.Receive(ref client);
                 }
-                catch (SocketException)
+                catch (Exception)
                 {
-                    continue;
+                    return; // closed by Dispose
                 }
                 byte[] answer = Answer(request);
                 m_socket.Send(answer, answer.Length, client);
