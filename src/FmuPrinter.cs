@@ -180,7 +180,7 @@ namespace Fmu
         /// Fills a record's fields, in declaration order, from the answer's lines; an empty answer
         /// is null.
         /// </summary>
-        internal static object ToRecord(Type type, string text)
+        private static object ToRecord(Type type, string text)
         {
             if (text.Length == 0) return null;
             object record = Activator.CreateInstance(type);
@@ -193,7 +193,7 @@ namespace Fmu
             return record;
         }
 
-        internal static string FromRecord(object record)
+        private static string FromRecord(object record)
         {
             List<string> lines = new List<string>();
             foreach (FieldInfo field in record.GetType().GetFields())
