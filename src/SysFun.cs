@@ -206,9 +206,10 @@ namespace rapidsign2
         /// </summary>
         public static void Save_CompareCFile(string folder, Signature signature)
         {
-            string path = IncPathDelimiter(folder) + CFileName(signature);
+            string name = CFileName(signature);
+            string path = IncPathDelimiter(folder) + name;
             if (File.Exists(path) && Fetch_Txt(path) == signature.Sign) return;
-            WriteFile(IncPathDelimiter(folder), CFileName(signature), signature.Sign, TextEncoding);
+            WriteFile(folder, name, signature.Sign, TextEncoding);
         }
 
         /// <summary>
@@ -225,12 +226,13 @@ namespace rapidsign2
         /// </summary>
         public static void SyncAll(string machineNo)
         {
+            string cFolder = IncPathDelimiter(CFileDirectory);
             foreach (string folder in new string[] { BackupPosition1, BackupDirectory2 })
             {
                 if (folder.Length == 0 || !Directory.Exists(folder)) continue;
                 foreach (string file in Directory.GetFiles(folder, machineNo + "*_c.txt", SearchOption.AllDirectories))
                 {
-                    string target = IncPathDelimiter(CFileDirectory) + Path.GetFileName(file);
+                    string target = cFolder + Path.GetFileName(file);
                     if (!File.Exists(target)) File.Copy(file, target);
                 }
             }
