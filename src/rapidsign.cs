@@ -40,8 +40,16 @@ namespace rapidsign2
             {
                 UdpClient connector = new UdpClient(sDevice, 24222);
                 // IPAddress.Parse accepts only a literal IPv4 or IPv6 address, so a host name here
-                // throws FormatException.
-                connector.Connect(IPAddress.Parse(sDevice), 24222);
+                // throws FormatException, after the client is closed.
+                try
+                {
+                    connector.Connect(IPAddress.Parse(sDevice), 24222);
+                }
+                catch
+                {
+                    connector.Close();
+                    throw;
+                }
                 return connector;
              }
         }
