@@ -210,11 +210,7 @@ namespace rapidsign2
                         // "<serial>24031500120003_b.txt".
                         string filePath = directory + "\\" + signature.DeviceSerialNumber + sDate + signature.NextZNumber.PadLeft(4, '0') + indexes[iCounter].ToString().PadLeft(4, '0') + "_b.txt";
                         // Existing B files are left as they are and never overwritten.
-                        if (File.Exists(filePath))
-                        {
-
-                        }
-                        else
+                        if (!File.Exists(filePath))
                         {
                             if (!Directory.Exists(directory))
                             {
