@@ -272,7 +272,7 @@ namespace rapidsign2
                 // The reply is expected as at least three "/"-separated fields, and fields 1 and 2
                 // are hex. For example, "a/1A/03" gives 26 and 3. Fewer fields throw
                 // IndexOutOfRangeException, and non-hex text throws FormatException.
-                string[] statuses = status.Split(char.Parse("/"));
+                string[] statuses = status.Split('/');
                 iStatus1 = Convert.ToInt32(statuses[1], 16);
                 iStatus2 = Convert.ToInt32(statuses[2], 16);
                 return Get_ErrorCode(ErrorInfo.ERR_SUCCESS);
