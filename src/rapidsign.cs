@@ -672,7 +672,7 @@ namespace rapidsign2
                     rtn = 2;
                     break;
                 case ErrorInfo.ERR_COMMUNICATION_ERROR:
-                    rtn = 3; ;
+                    rtn = 3;
                     break;
                 case ErrorInfo.ERR_UNRECOVERABLE_ERROR:
                     rtn = 4;
